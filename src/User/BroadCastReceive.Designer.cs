@@ -20,6 +20,7 @@ namespace User
             this.groupBox1 = new System.Windows.Forms.GroupBox();
             this.timer1 = new System.Windows.Forms.Timer(this.components);
             this.BTN_CLOSE = new System.Windows.Forms.Button();
+            this.button1 = new System.Windows.Forms.Button();
             this.groupBox1.SuspendLayout();
             this.SuspendLayout();
             // 
@@ -50,7 +51,7 @@ namespace User
             // 
             // BTN_CLOSE
             // 
-            this.BTN_CLOSE.Location = new System.Drawing.Point(81, 233);
+            this.BTN_CLOSE.Location = new System.Drawing.Point(130, 233);
             this.BTN_CLOSE.Name = "BTN_CLOSE";
             this.BTN_CLOSE.Size = new System.Drawing.Size(91, 32);
             this.BTN_CLOSE.TabIndex = 2;
@@ -58,11 +59,22 @@ namespace User
             this.BTN_CLOSE.UseVisualStyleBackColor = true;
             this.BTN_CLOSE.Click += new System.EventHandler(this.BTN_CLOSE_Click);
             // 
+            // button1
+            // 
+            this.button1.Location = new System.Drawing.Point(32, 233);
+            this.button1.Name = "button1";
+            this.button1.Size = new System.Drawing.Size(91, 32);
+            this.button1.TabIndex = 3;
+            this.button1.Text = "연결";
+            this.button1.UseVisualStyleBackColor = true;
+            this.button1.Click += new System.EventHandler(this.Button1_Click);
+            // 
             // BroadCastReceive
             // 
             this.AutoScaleDimensions = new System.Drawing.SizeF(7F, 12F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.ClientSize = new System.Drawing.Size(253, 275);
+            this.Controls.Add(this.button1);
             this.Controls.Add(this.BTN_CLOSE);
             this.Controls.Add(this.groupBox1);
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.None;
@@ -78,5 +90,6 @@ namespace User
         private System.Windows.Forms.GroupBox groupBox1;
         private System.Windows.Forms.Timer timer1;
         private System.Windows.Forms.Button BTN_CLOSE;
+        private System.Windows.Forms.Button button1;
     }
 }
