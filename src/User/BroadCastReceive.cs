@@ -76,6 +76,7 @@ namespace User
                         {
                             ListViewItem listItem = new ListViewItem(prefix1);
                             listItem.Tag = remoteIP1;
+                            listItem.Name = TXT_PW;
 
                             try
                             {
@@ -130,6 +131,7 @@ namespace User
                         {
                             ListViewItem listItem = new ListViewItem(prefix1);
                             listItem.Tag = remoteIP1;
+                            listItem.Name = TXT_PW;
                             LV_BD.Items.Add(listItem);
                         }
                     }
@@ -239,6 +241,7 @@ namespace User
                         {
                             ListViewItem listItem = new ListViewItem(prefix);
                             listItem.Tag = remoteIP;
+                            listItem.Name = TXT_PW;
 
                             try
                             {
@@ -296,6 +299,7 @@ namespace User
                         {
                             ListViewItem listItem = new ListViewItem(prefix);
                             listItem.Tag = remoteIP;
+                            listItem.Name = TXT_PW;
                             LV_BD.Items.Add(listItem);
                         }
                     }
@@ -330,6 +334,8 @@ namespace User
             }
             string serverIP = (string)LV_BD.SelectedItems[0].Tag;
             string tlabelovList = LV_BD.SelectedItems[0].Text;
+            // Each item keeps its own room's password; TXT_PW holds the last room listed.
+            TXT_PW = LV_BD.SelectedItems[0].Name;
             if (k == "1")
             {
                 if (TXT_PW != "")
