@@ -27,10 +27,10 @@ namespace System.Management
         {
             Match select = Regex.Match(query, @"^\s*SELECT\s+\*\s+FROM\s+(\w+)(?:\s+WHERE\s+(.+))?$", RegexOptions.IgnoreCase);
             if (!select.Success)
-                throw new ManagementException("Invalid query: " + query);
+                throw new ArgumentException("Invalid query: " + query);
             bool hubsOnly = select.Groups[1].Value.Equals("Win32_USBHub", StringComparison.OrdinalIgnoreCase);
             if (!hubsOnly && !select.Groups[1].Value.Equals("Win32_PnPEntity", StringComparison.OrdinalIgnoreCase))
-                throw new ManagementException("Invalid class: " + select.Groups[1].Value);
+                throw new ArgumentException("Invalid class: " + select.Groups[1].Value);
             var conditions = new List<Func<ManagementObject, bool>>();
             if (select.Groups[2].Success)
             {
@@ -84,7 +84,7 @@ namespace System.Management
         {
             Match like = Regex.Match(condition.Trim(), @"^(NOT\s+)?(\w+)\s+LIKE\s+'(.*)'$", RegexOptions.IgnoreCase);
             if (!like.Success)
-                throw new ManagementException("Invalid query condition: " + condition);
+                throw new ArgumentException("Invalid query condition: " + condition);
             bool negated = like.Groups[1].Success;
             string property = like.Groups[2].Value;
             string pattern = "^" + Regex.Escape(like.Groups[3].Value).Replace("%", ".*").Replace("_", ".") + "$";
@@ -126,14 +126,7 @@ namespace System.Management
                 return deviceId;
             if (propertyName.Equals("Name", StringComparison.OrdinalIgnoreCase))
                 return name;
-            throw new ManagementException("Not found: " + propertyName);
-        }
-    }
-
-    public class ManagementException : Exception
-    {
-        public ManagementException(string message) : base(message)
-        {
+            throw new ArgumentException("Not found: " + propertyName);
         }
     }
 }

@@ -13,8 +13,7 @@ using Xunit;
 namespace IXLARIA.Tests
 {
     /// <summary>
-    /// The registry the tests seed and read, and the program's windows run as Program.Main runs
-    /// them.
+    /// The registry the tests seed and read, and the program's windows in a message loop.
     /// </summary>
     static class Machine
     {
@@ -73,8 +72,8 @@ namespace IXLARIA.Tests
         }
 
         /// <summary>
-        /// Shows ClientMainForm as Program.Main does, runs the test in the message loop once the
-        /// window shows, then closes every window.
+        /// Shows ClientMainForm, runs the test in the message loop once the window shows, then
+        /// closes every window.
         /// </summary>
         public static void WithMainForm(Func<ClientMainForm, Task> test)
         {
