@@ -334,7 +334,7 @@ namespace User
             }
             string serverIP = (string)LV_BD.SelectedItems[0].Tag;
             string tlabelovList = LV_BD.SelectedItems[0].Text;
-            // Each item keeps its own room's password; TXT_PW holds the last room listed.
+            // The listing leaves TXT_PW at the last room's password; each item keeps its own.
             TXT_PW = LV_BD.SelectedItems[0].Name;
             if (k == "1")
             {
