@@ -334,8 +334,10 @@ namespace User
             }
             string serverIP = (string)LV_BD.SelectedItems[0].Tag;
             string tlabelovList = LV_BD.SelectedItems[0].Text;
-            // The listing leaves TXT_PW at the last room's password; each item keeps its own.
+            // The listing sets TXT_PW to each room's password in turn, also while the password box
+            // is open; each item keeps its own, and the chosen room's is kept here.
             TXT_PW = LV_BD.SelectedItems[0].Name;
+            string roomPassword = TXT_PW;
             if (k == "1")
             {
                 if (TXT_PW != "")
@@ -343,7 +345,7 @@ namespace User
                     string value = "비밀번호를 입력해주세요.";
                     if (User.BroadCastReceive.InputBox("클라우드스쿨플랫폼", "비밀번호 입력", ref value) == DialogResult.OK)
                     {
-                        if (value == TXT_PW)
+                        if (value == roomPassword)
                         {
                             string openFilede = Application.StartupPath + @"\serveraddr.bin";
                             string[] allLinesde = File.ReadAllLines(openFilede);
@@ -391,7 +393,7 @@ namespace User
                     string value = "비밀번호를 입력해주세요.";
                     if (User.BroadCastReceive.InputBox("클라우드스쿨플랫폼", "비밀번호 입력", ref value) == DialogResult.OK)
                     {
-                        if (value == TXT_PW)
+                        if (value == roomPassword)
                         {
                             string openFilede = Application.StartupPath + @"\serveraddr.bin";
                             string[] allLinesde = File.ReadAllLines(openFilede);

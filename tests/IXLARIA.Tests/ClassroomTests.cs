@@ -118,15 +118,21 @@ namespace IXLARIA.Tests
             });
         }
 
+        /// <summary>
+        /// The protected room is listed before the open one, and the list refreshes while the
+        /// password box is open.
+        /// </summary>
         [Theory]
-        [InlineData("과학실", null, "127.0.0.2")]
-        [InlineData("컴퓨터실", "1234", "127.0.0.3")]
-        [InlineData("컴퓨터실", "4321", "127.0.0.1")]
-        public void DoubleClickAsksTheRoomsOwnPassword(string room, string password, string line0)
+        [InlineData(null, "과학실", null, "127.0.0.2")]
+        [InlineData(null, "컴퓨터실", "1234", "127.0.0.3")]
+        [InlineData("1", "컴퓨터실", "1234", "127.0.0.3")]
+        [InlineData(null, "컴퓨터실", "4321", "127.0.0.1")]
+        public void DoubleClickAsksTheRoomsOwnPassword(string clfsType, string room, string password, string line0)
         {
+            SetClfsType(clfsType);
             WithMainForm(async main =>
             {
-                Form classrooms = await OpenClassrooms(main, Science, Computers);
+                Form classrooms = await OpenClassrooms(main, Computers, Science);
                 ListView list = Find<ListView>(classrooms, "LV_BD");
                 list.Items.Cast<ListViewItem>().Single(i => i.Text == room).Selected = true;
                 MethodInfo onDoubleClick = typeof(Control).GetMethod("OnDoubleClick", BindingFlags.Instance | BindingFlags.NonPublic);
@@ -134,6 +140,8 @@ namespace IXLARIA.Tests
                 if (password != null)
                 {
                     Form input = await Until(() => OpenForms().FirstOrDefault(f => f.Text == "클라우드스쿨플랫폼" && f.Controls.OfType<TextBox>().Any()));
+                    ListViewItem listed = list.Items[0];
+                    await Until(() => list.Items.Contains(listed) ? null : "refreshed");
                     input.Controls.OfType<TextBox>().Single().Text = password;
                     Click(input, "확인");
                 }
