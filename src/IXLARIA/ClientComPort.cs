@@ -41,8 +41,8 @@ namespace IXLARIA
             rk.Close();
 
             // The query keeps only devices whose Name contains "(COM" and leaves out those ending
-            // in "(COM1)". Nothing in SComPort catches exceptions. One device whose ID or registry
-            // keys do not fit the parsing below ends the whole pass, and later devices go
+            // in "(COM1)". Nothing in SComPort catches exceptions. One USB device whose ID or
+            // registry keys do not fit the parsing below ends the whole pass, and later devices go
             // unrecorded.
             ManagementObjectSearcher searcher = new ManagementObjectSearcher("Select * From Win32_PnPEntity WHERE NOT name LIKE '%(COM1)' AND name LIKE '%(COM%'");
 
@@ -66,11 +66,17 @@ namespace IXLARIA
                         // After "+" becomes "&" and the enumerator prefix is dropped, str2SN is
                         // everything before the last "&" and names the key under Enum\USB. The
                         // subkey name is the last 8 characters up to and including the last
-                        // capital "I". An ID with no "&" after the prefix makes Substring throw.
+                        // capital "I", except for VID_0403&PID_6001, whose serial need not end in
+                        // "I": as in ComPort, it is the 8 characters after the last "+". An ID
+                        // with no "&" after the prefix makes Substring throw.
                         deviceid2 = deviceid2.Substring(deviceid2.IndexOf('\\') + 1);
                         string str2SN = deviceid2.Substring(0, deviceid2.LastIndexOf('&'));
                         deviceid2 = deviceid2.Substring(0, deviceid2.LastIndexOf('I') + 1);
                         string str2 = Right(deviceid2, 8);
+                        if (str2SN == "VID_0403&PID_6001")
+                        {
+                            str2 = Left(deviceid.ToString().Substring(deviceid.ToString().LastIndexOf('+') + 1), 8);
+                        }
                         rk = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Enum\USB\" + str2SN).OpenSubKey(str2);
                         string location = Convert.ToString(rk.GetValue("LocationInformation"));
                         // Only the text after the last "." of LocationInformation is kept, so
@@ -110,12 +116,14 @@ namespace IXLARIA
                             }
                         }
                     }
-                    else if (Left(deviceid.ToString(), 12) == "USB\\VID_2A03")
+                    else if (Left(deviceid.ToString(), 12) == "USB\\VID_2A03" && deviceid.ToString().Contains("&MI_"))
                     {
                         string resArduinoId = "";
                         // Example: the ID "USB\VID_2A03&PID_0043&MI_00\6&1a2b&0&0000" gives uno2 =
                         // "6&1a2b&0" and uno = "USB\VID_2A03&PID_0043". The instance subkeys of
-                        // that key are scanned for a ParentidPrefix equal to uno2.
+                        // that key are scanned for a ParentidPrefix equal to uno2. A board with no
+                        // interface part, "USB\VID_2A03&PID_0043\<serial>", holds its own location
+                        // and takes the last branch.
                         string uno = deviceid.ToString().Substring(0, deviceid.ToString().LastIndexOf('&'));
                         string uno2 = uno.Substring(uno.LastIndexOf('\\') + 1);
                         uno = uno.Substring(0, uno.LastIndexOf('\\'));
@@ -166,7 +174,7 @@ namespace IXLARIA
                             }
                         }
                     }
-                    else if (Left(deviceid.ToString(), 12) == "USB\\VID_2341")
+                    else if (Left(deviceid.ToString(), 12) == "USB\\VID_2341" && deviceid.ToString().Contains("&MI_"))
                     {
                         string resArduinoId = "";
                         string uno = deviceid.ToString().Substring(0, deviceid.ToString().LastIndexOf('&'));
@@ -261,12 +269,18 @@ namespace IXLARIA
                     else
                     {
                         // For "USB\P&Q\S" the key is Enum\USB\P&Q and the subkey is S. Unlike the
-                        // VID_0D28 branch, nothing is cut from the hardware part.
+                        // VID_0D28 branch, nothing is cut from the hardware part. A port that is no
+                        // USB device, such as an onboard or Bluetooth one, has no such key and is
+                        // skipped.
                         string usb = deviceid.ToString().Substring(deviceid.ToString().IndexOf('\\') + 1);
                         usb = usb.Substring(0, usb.LastIndexOf('\\'));
                         string usb2 = deviceid.ToString().Substring(deviceid.ToString().LastIndexOf('\\') + 1);
 
-                        rk = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Enum\USB\" + usb).OpenSubKey(usb2);
+                        rk = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Enum\USB\" + usb)?.OpenSubKey(usb2);
+                        if (rk == null)
+                        {
+                            continue;
+                        }
                         string device_num = Convert.ToString(rk.GetValue("LocationInformation"));
                         string device_num2 = device_num.Substring(device_num.LastIndexOf('.') + 1);
                         rk.Close();
@@ -588,7 +602,7 @@ namespace IXLARIA
                                     }
                                 }
                             }
-                            else if (Left(deviceid.ToString(), 12) == "USB\\VID_2A03")
+                            else if (Left(deviceid.ToString(), 12) == "USB\\VID_2A03" && deviceid.ToString().Contains("&MI_"))
                             {
                                 try
                                 {
@@ -694,6 +708,7 @@ namespace IXLARIA
                                     rk = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Enum\USB\" + usb).OpenSubKey(usb2);
                                     string device_num = Convert.ToString(rk.GetValue("LocationInformation"));
                                     string device_num2 = device_num.Substring(device_num.LastIndexOf('.') + 1);
+                                    rk.Close();
 
                                     if (strFirst == device_num2 || strHub == device_num2)
                                     {

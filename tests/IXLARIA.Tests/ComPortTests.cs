@@ -65,19 +65,26 @@ namespace IXLARIA.Tests
             Device(@"USB\VID_0D28&PID_0204&MI_01\8&1F2E&0&0001", "mbed Serial Port (COM6)");
             Seed(Registry.LocalMachine, Devices + @"USB\VID_0D28&PID_0204\8&1F2E&0&0001", "LocationInformation", "Port_#0004.Hub_#0014");
             Device(@"USB\VID_1A86&PID_7523\5&2B1E3A2&0&4", "USB-SERIAL CH340 (COM7)", "Port_#0005.Hub_#0015");
-            // COM1 is left out by the query; its ID would fit none of the branches.
+            // An FTDI serial without "I", and a board with no interface part.
+            Device(@"FTDIBUS\VID_0403+PID_6001+AH01JZ5XA\0000", "USB Serial Port (COM8)");
+            Seed(Registry.LocalMachine, Devices + @"USB\VID_0403&PID_6001\AH01JZ5X", "LocationInformation", "Port_#0001.Hub_#0016");
+            Device(@"USB\VID_2341&PID_0001\75830333238351806212", "Arduino Uno (COM9)", "Port_#0002.Hub_#0017");
+            // COM1 is left out by the query; COM2 is no USB device and sits on no seat's hub.
             Device(@"ACPI\PNP0501\0", "Communications Port (COM1)");
+            Device(@"ACPI\PNP0501\1", "Communications Port (COM2)");
             Seed(Registry.LocalMachine, Seats + "01", "ComPorHub", "Hub_#0011");
             Seed(Registry.LocalMachine, Seats + "02", "ComPorHub", "Hub_#0012");
             Seed(Registry.LocalMachine, Seats + "03", "MotherHubPort", "Hub_#0013");
             Seed(Registry.LocalMachine, Seats + "04", "ComPorHub", "Hub_#0014");
             Seed(Registry.LocalMachine, Seats + "05", "ComPorHub", "Hub_#0015");
             Seed(Registry.LocalMachine, Seats + "06", "ComPorHub", "Hub_#0099");
+            Seed(Registry.LocalMachine, Seats + "07", "ComPorHub", "Hub_#0016");
+            Seed(Registry.LocalMachine, Seats + "08", "ComPorHub", "Hub_#0017");
 
             RunFromMainForm("포트 기록");
 
-            string[] recorded = Enumerable.Range(1, 6).Select(i => (string)Read(Registry.LocalMachine, Seats + i.ToString("D2"), "STComport")).ToArray();
-            Assert.Equal(new[] { "COM3", "COM4", "COM5", "COM6", "COM7", null }, recorded);
+            string[] recorded = Enumerable.Range(1, 8).Select(i => (string)Read(Registry.LocalMachine, Seats + i.ToString("D2"), "STComport")).ToArray();
+            Assert.Equal(new[] { "COM3", "COM4", "COM5", "COM6", "COM7", null, "COM8", "COM9" }, recorded);
         }
 
         [Fact]
