@@ -41,11 +41,14 @@ namespace IXLARIA
                 }
             };
             // WaitForExit runs on a pool thread, so the form keeps painting while the command
-            // runs.
+            // runs. The output is read and dropped, else a command that prints more than the pipe
+            // holds would block and never exit.
             process.Start();
+            process.BeginOutputReadLine();
 
              //명령어가 완료될 때까지 비동기적으로 기다림
              await Task.Run(() => process.WaitForExit());
+            process.Dispose();
         }
 
         /// <summary>
@@ -148,7 +151,7 @@ namespace IXLARIA
             BTN_CANCEL.Enabled = false;
             button1.Enabled = false;
             LBL_AUTOMAP_TITLE.Text = "1단계 설정중입니다";
-            RunCommandAsync("/c for /f \"delims=\" %A in ('reg query HKEY_LOCAL_MACHINE\\SYSTEM\\CurrentControlSet\\Enum /s /v IdleInWorkingState') do reg add \"%A\" /v IdleInWorkingState /t REG_DWORD /d 0 /f");
+            await RunCommandAsync("/c for /f \"delims=\" %A in ('reg query HKEY_LOCAL_MACHINE\\SYSTEM\\CurrentControlSet\\Enum /s /v IdleInWorkingState') do reg add \"%A\" /v IdleInWorkingState /t REG_DWORD /d 0 /f");
 
             // 기존 설치된 OSB 앱 삭제
             await RunCommandAsync("/c wmic product where name=\"OSBASE iDisplay for Windows 10\" call uninstall");
@@ -157,10 +160,11 @@ namespace IXLARIA
             await Task.Run(() => Registry.LocalMachine.DeleteSubKeyTree(@"SOFTWARE\OSBASE", false));
 
             // The install runs only after the uninstall above has been awaited, so the old copy is
-            // gone first.
+            // gone first. cmd hands a package to its association and returns at once; start /wait
+            // waits for the install.
             string filePath = @"C:\Program Files (x86)\cloud_school_student\Drivers\V3\iDisplaySetupX64.msi";
             //클라우드 드라이버 설치 
-            await RunCommandAsync("/c \"" + filePath + "\" /q");
+            await RunCommandAsync("/c start \"\" /wait \"" + filePath + "\" /q");
             LBL_AUTOMAP_TITLE.Text = "1단계가 완료되었습니다";
             await Delay(1000);
             LBL_AUTOMAP_TITLE.Text = "2단계 설정중입니다.";
@@ -172,6 +176,7 @@ namespace IXLARIA
             // VideoID names the adapter key under Control\Video that all clone values below are
             // written to.
             string str = Convert.ToString(reg.GetValue("VideoID"));
+            reg.Close();
             int nDisplay = 0;
             // The explicit 64-bit view reads the real SOFTWARE hive even when this process runs as
             // 32-bit.
@@ -185,6 +190,7 @@ namespace IXLARIA
                     {
                         nDisplay++;
                     }
+                    reg.Close();
                 }
             }
             //2. 전체 모니터 클론 값 초기화
@@ -192,14 +198,15 @@ namespace IXLARIA
             {
                 //클론스크린 기본 초기화작업
                 reg = Registry.LocalMachine.CreateSubKey(@"SYSTEM\CurrentControlSet\Control\Video\" + str + @"\0000");
-                string tp = reg.GetValue("000" + i.ToString() + "_mtxk_terminal", "off").ToString();
+                string tp = reg.GetValue(i.ToString("D4") + "_mtxk_terminal", "off").ToString();
                 reg.Close();
                 // DeleteValue throws on a missing name, so only values that exist, that is values
                 // other than the "off" default, are deleted.
                 if (tp != "off")
                 {
                     reg = Registry.LocalMachine.CreateSubKey(@"SYSTEM\CurrentControlSet\Control\Video\" + str + @"\0000");
-                    reg.DeleteValue("000" + i.ToString() + "_mtxk_terminal");
+                    reg.DeleteValue(i.ToString("D4") + "_mtxk_terminal");
+                    reg.Close();
                 }
             }
 
@@ -218,7 +225,7 @@ namespace IXLARIA
                  * 나머지 클론 값 : 비활성(-1)
                  */
                 reg = Registry.LocalMachine.CreateSubKey(@"SYSTEM\CurrentControlSet\Control\Video\" + str + @"\0000");
-                reg.SetValue("000" + i.ToString() + "_mtxk_terminal", j, RegistryValueKind.DWord);
+                reg.SetValue(i.ToString("D4") + "_mtxk_terminal", j, RegistryValueKind.DWord);
                 reg.Close();
                 j++;
             }
@@ -238,6 +245,7 @@ namespace IXLARIA
                     reg = Registry.LocalMachine.CreateSubKey(@"SYSTEM\CurrentControlSet\Control\Video\" + str + @"\0000");
                     reg.SetValue("000" + minusValue.ToString() + "_mtxk_terminal", -1, RegistryValueKind.DWord);
                 }
+                reg.Close();
             }
             LBL_AUTOMAP_TITLE.Text = "2단계 설정을 마쳤습니다.";
             await Delay(1000);

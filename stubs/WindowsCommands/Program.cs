@@ -1,10 +1,12 @@
 // Stand-in for the Windows programs that IXLARIA runs: cmd.exe, reg.exe, shutdown.exe,
-// Device_Search.exe and the display driver's installer. One program under the four names; the
-// name it was started under says which one it is. It works on Mono's registry.
+// Device_Search.exe and msiexec.exe with the display driver's package. One program under the five
+// names; the name it was started under says which one it is. It works on Mono's registry.
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Threading;
 using Microsoft.Win32;
 
 namespace WindowsCommands
@@ -26,15 +28,20 @@ namespace WindowsCommands
                     return 0;
                 case "device_search":
                     return DeviceSearch(args[0], args[1]);
+                case "msiexec":
+                    // An install takes a while.
+                    Thread.Sleep(3000);
+                    return InstallDisplayDriver();
                 default:
-                    Console.Error.WriteLine("Start this program as cmd.exe, reg.exe, shutdown.exe or Device_Search.exe.");
+                    Console.Error.WriteLine("Start this program as cmd.exe, reg.exe, shutdown.exe, Device_Search.exe or msiexec.exe.");
                     return 1;
             }
         }
 
         /// <summary>
-        /// cmd.exe /c line: a reg line goes to the reg stand-in and "file.msi" /q installs the
-        /// display driver; any other line is not run.
+        /// cmd.exe /c line: a reg line goes to the reg stand-in; "file.msi" /q, or start "" /wait
+        /// "file.msi" /q, hands the package to msiexec, and only start /wait waits for it. Any
+        /// other line is not run.
         /// </summary>
         private static int Cmd(string[] args)
         {
@@ -42,8 +49,16 @@ namespace WindowsCommands
             {
                 if (args[1].Equals("reg", StringComparison.OrdinalIgnoreCase))
                     return Reg(args.Skip(2).ToArray());
-                if (args[1].EndsWith(".msi", StringComparison.OrdinalIgnoreCase) && args.Contains("/q"))
-                    return InstallDisplayDriver();
+                bool start = args[1].Equals("start", StringComparison.OrdinalIgnoreCase);
+                string package = args.Skip(start ? 2 : 1).FirstOrDefault(a => a != "" && !a.Equals("/wait", StringComparison.OrdinalIgnoreCase));
+                if (package != null && package.EndsWith(".msi", StringComparison.OrdinalIgnoreCase) && args.Contains("/q"))
+                {
+                    // msiexec doesn't get cmd's output to write to, so nothing waits on it but /wait.
+                    Process install = Process.Start(new ProcessStartInfo("msiexec.exe", "/i \"" + package + "\" /q") { UseShellExecute = false, RedirectStandardOutput = true });
+                    if (start && args.Contains("/wait", StringComparer.OrdinalIgnoreCase))
+                        install.WaitForExit();
+                    return 0;
+                }
             }
             Console.WriteLine("cmd: not run: " + string.Join(" ", args));
             return 0;
@@ -105,7 +120,6 @@ namespace WindowsCommands
                 if (display.GetValue("VideoID") == null)
                     display.SetValue("VideoID", Guid.NewGuid().ToString("B").ToUpperInvariant());
             }
-            Console.WriteLine("iDisplay: the display driver is installed.");
             return 0;
         }
 

@@ -27,9 +27,9 @@ namespace IXLARIA.Tests
         /// </summary>
         private static void Terminal(int n, string hubClass = "USB")
         {
-            string hub = @"USB\VID_0424&PID_2517\7&2A6B1F0" + n + "&0&1";
-            Seed(Registry.LocalMachine, Devices + hub, "DeviceDesc", "Generic USB Hub", "Class", hubClass, "Driver", @"{36FC9E60-C465-11CF-8056-444553540000}\000" + (n + 4));
-            Seed(Registry.LocalMachine, Devices + @"USB\VID_3080&PID_2002\STATION0" + n, "FriendlyName", "Cloud STATION " + n, "LocationInformation", "Hub_#000" + (n + 2), "Parent", hub);
+            string hub = @"USB\VID_0424&PID_2517\7&2A6B1F" + n.ToString("D2") + "&0&1";
+            Seed(Registry.LocalMachine, Devices + hub, "DeviceDesc", "Generic USB Hub", "Class", hubClass, "Driver", @"{36FC9E60-C465-11CF-8056-444553540000}\" + (n + 4).ToString("D4"));
+            Seed(Registry.LocalMachine, Devices + @"USB\VID_3080&PID_2002\STATION" + n.ToString("D2"), "FriendlyName", "Cloud STATION " + n, "LocationInformation", "Hub_#" + (n + 2).ToString("D4"), "Parent", hub);
         }
 
         private static object Slot(string videoKey, string name)
@@ -37,11 +37,14 @@ namespace IXLARIA.Tests
             return Read(Registry.LocalMachine, videoKey, name);
         }
 
+        /// <summary>
+        /// Eleven terminals, so that slot 0010 is written too.
+        /// </summary>
         [Fact]
         public void MappingGivesEachTerminalASeat()
         {
-            Terminal(1);
-            Terminal(2);
+            for (int n = 1; n <= 11; n++)
+                Terminal(n);
             WithMainForm(async main =>
             {
                 Click(main, "자동매핑");
@@ -55,7 +58,7 @@ namespace IXLARIA.Tests
             string videoId = (string)Read(Registry.LocalMachine, Devices + @"SWD\OsBase\DirectDisplayDevice_Instance\Device Parameters", "VideoID");
             string video = @"SYSTEM\CurrentControlSet\Control\Video\" + videoId + @"\0000";
             int[] slots = Enumerable.Range(0, 16).Select(i => (int)Slot(video, i.ToString("D4") + "_mtxk_terminal")).ToArray();
-            Assert.Equal(new[] { 1, 2 }.Concat(Enumerable.Repeat(-1, 14)), slots);
+            Assert.Equal(Enumerable.Range(1, 11).Concat(Enumerable.Repeat(-1, 5)), slots);
             Assert.Equal(new object[] { 0, 1, 1, 1 }, new[] { Slot(video, "00000100_mtxk_source"), Slot(video, "00000101_mtxk_source"), Slot(video, "0000_mtxk_flags"), Slot(video, "0001_mtxk_flags") });
             string hubDrivers = @"SYSTEM\CurrentControlSet\Control\Class\{36FC9E60-C465-11CF-8056-444553540000}\";
             Assert.Equal(2, Read(Registry.LocalMachine, hubDrivers + "0005", "mtxk_nodebits"));
