@@ -21,8 +21,9 @@ namespace User
         }
         async void BroadCastReceive_Load(object sender, EventArgs e)
         {
-            RegistryKey regkey = Registry.CurrentUser.CreateSubKey("SOFTWARE").CreateSubKey("clfplatform");
+            RegistryKey regkey = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\clfplatform");
             k = Convert.ToString(regkey.GetValue("clfsType"));
+            regkey.Close();
             LV_BD.View = View.Details;
             ColumnHeader ch = new ColumnHeader();
             ch.Text = "교실 정보";
@@ -125,7 +126,6 @@ namespace User
                                 File.WriteAllLines(openFilede, allLinesde);
                                 Close();
                             }
-                            Close();
                         }
                         else
                         {
@@ -293,7 +293,6 @@ namespace User
                                 File.WriteAllLines(openFilede, allLinesde);
                                 Close();
                             }
-                            Close();
                         }
                         else
                         {

@@ -97,7 +97,7 @@ namespace IXLARIA.Tests
             SetClfsType(clfsType);
             WithMainForm(async main =>
             {
-                Form classrooms = await OpenClassrooms(main, Science, "CLASS@@컴퓨터실/종료요청@127.0.0.3");
+                Form classrooms = await OpenClassrooms(main, Science, "CLASS@@1학년1반@127.0.0.5", "CLASS@@컴퓨터실/종료요청@127.0.0.3");
                 Assert.Equal(rooms, Rooms(classrooms));
                 Assert.Equal("127.0.0.1", Line0());
             });
