@@ -28,10 +28,8 @@ namespace IXLARIA
         /// </summary>
         public static void SComPort()
         {
-            string[] sArr = new string[11];
             string strHub = "";
             string strFirst = "";
-            string usn = Environment.UserName.ToLower();
             RegistryKey rk;
 
             // Turns on seconds in the taskbar clock for the current user. CreateSubKey makes
@@ -54,7 +52,7 @@ namespace IXLARIA
                     // Example: a Name of "USB Serial Device (COM7)" yields "COM7". A Name with no
                     // ")" after the last "(" would make the second Substring throw.
                     string strPort = name.ToString().Substring(name.ToString().LastIndexOf('(') + 1);
-                    strPort = strPort.ToString().Substring(0, strPort.ToString().LastIndexOf(')'));
+                    strPort = strPort.Substring(0, strPort.LastIndexOf(')'));
 
                     object deviceid = item.GetPropertyValue("DeviceID");
 
@@ -89,9 +87,9 @@ namespace IXLARIA
                         // Seat names are listed through the 64-bit registry view. Each seat is
                         // then opened through Registry.LocalMachine, whose view follows the
                         // process bitness, so both views must hold the same seat keys.
-                        using (RegistryKey asdf = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64))
+                        using (RegistryKey localMachine64 = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64))
                         {
-                            foreach (string seat in asdf.OpenSubKey(@"SOFTWARE\IBIK\MultiSeat", false).GetSubKeyNames())
+                            foreach (string seat in localMachine64.OpenSubKey(@"SOFTWARE\IBIK\MultiSeat", false).GetSubKeyNames())
                             {
                                 rk = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\IBIK\MultiSeat").OpenSubKey(seat);
                                 strFirst = Convert.ToString(rk.GetValue("ComPorHub"));
@@ -119,21 +117,22 @@ namespace IXLARIA
                     else if (Left(deviceid.ToString(), 12) == "USB\\VID_2A03" && deviceid.ToString().Contains("&MI_"))
                     {
                         string resArduinoId = "";
-                        // Example: the ID "USB\VID_2A03&PID_0043&MI_00\6&1a2b&0&0000" gives uno2 =
-                        // "6&1a2b&0" and uno = "USB\VID_2A03&PID_0043". The instance subkeys of
-                        // that key are scanned for a ParentidPrefix equal to uno2. A board with no
-                        // interface part, "USB\VID_2A03&PID_0043\<serial>", holds its own location
-                        // and takes the last branch.
-                        string uno = deviceid.ToString().Substring(0, deviceid.ToString().LastIndexOf('&'));
-                        string uno2 = uno.Substring(uno.LastIndexOf('\\') + 1);
-                        uno = uno.Substring(0, uno.LastIndexOf('\\'));
-                        uno = uno.Substring(0, uno.LastIndexOf('&'));
+                        // Example: the ID "USB\VID_2A03&PID_0043&MI_00\6&1a2b&0&0000" gives
+                        // parentIdPrefix = "6&1a2b&0" and hardwareId = "USB\VID_2A03&PID_0043". The
+                        // instance subkeys of that key are scanned for a ParentidPrefix equal to
+                        // parentIdPrefix. A board with no interface part,
+                        // "USB\VID_2A03&PID_0043\<serial>", holds its own location and takes the last
+                        // branch.
+                        string hardwareId = deviceid.ToString().Substring(0, deviceid.ToString().LastIndexOf('&'));
+                        string parentIdPrefix = hardwareId.Substring(hardwareId.LastIndexOf('\\') + 1);
+                        hardwareId = hardwareId.Substring(0, hardwareId.LastIndexOf('\\'));
+                        hardwareId = hardwareId.Substring(0, hardwareId.LastIndexOf('&'));
 
-                        using (RegistryKey asdf = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64))
+                        using (RegistryKey localMachine64 = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64))
                         {
-                            foreach (string load2 in asdf.OpenSubKey(@"SYSTEM\CurrentControlSet\Enum\" + uno, false).GetSubKeyNames())
+                            foreach (string instance in localMachine64.OpenSubKey(@"SYSTEM\CurrentControlSet\Enum\" + hardwareId, false).GetSubKeyNames())
                             {
-                                rk = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Enum\" + uno).OpenSubKey(load2);
+                                rk = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Enum\" + hardwareId).OpenSubKey(instance);
                                 string resReg = Convert.ToString(rk.GetValue("ParentidPrefix"));
                                 rk.Close();
 
@@ -142,20 +141,20 @@ namespace IXLARIA
                                 // lowercase to match. The first matching instance wins and stops
                                 // the scan. If none matches, the location stays "" and only seats
                                 // whose hub values read as "" can match.
-                                if (uno2.ToLower() == resReg)
+                                if (parentIdPrefix.ToLower() == resReg)
                                 {
-                                    rk = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Enum\" + uno).OpenSubKey(load2);
-                                    string uno_load2 = Convert.ToString(rk.GetValue("LocationInformation"));
-                                    resArduinoId = uno_load2.Substring(uno_load2.LastIndexOf('.') + 1);
+                                    rk = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Enum\" + hardwareId).OpenSubKey(instance);
+                                    string locationInfo = Convert.ToString(rk.GetValue("LocationInformation"));
+                                    resArduinoId = locationInfo.Substring(locationInfo.LastIndexOf('.') + 1);
                                     rk.Close();
                                     break;
                                 }
                             }
                         }
 
-                        using (RegistryKey asdf = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64))
+                        using (RegistryKey localMachine64 = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64))
                         {
-                            foreach (string seat in asdf.OpenSubKey(@"SOFTWARE\IBIK\MultiSeat", false).GetSubKeyNames())
+                            foreach (string seat in localMachine64.OpenSubKey(@"SOFTWARE\IBIK\MultiSeat", false).GetSubKeyNames())
                             {
                                 rk = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\IBIK\MultiSeat").OpenSubKey(seat);
                                 strFirst = Convert.ToString(rk.GetValue("ComPorHub"));
@@ -177,36 +176,36 @@ namespace IXLARIA
                     else if (Left(deviceid.ToString(), 12) == "USB\\VID_2341" && deviceid.ToString().Contains("&MI_"))
                     {
                         string resArduinoId = "";
-                        string uno = deviceid.ToString().Substring(0, deviceid.ToString().LastIndexOf('&'));
-                        string uno2 = uno.Substring(uno.LastIndexOf('\\') + 1);
+                        string hardwareId = deviceid.ToString().Substring(0, deviceid.ToString().LastIndexOf('&'));
+                        string parentIdPrefix = hardwareId.Substring(hardwareId.LastIndexOf('\\') + 1);
                         // Unlike the VID_2A03 branch, the key path is cut from the whole ID rather
                         // than from the already shortened one. For an ID shaped like the example
                         // there, both give "USB\VID_2341&PID_0043".
-                        uno = deviceid.ToString().Substring(0, deviceid.ToString().LastIndexOf('\\'));
-                        uno = uno.Substring(0, uno.LastIndexOf('&'));
+                        hardwareId = deviceid.ToString().Substring(0, deviceid.ToString().LastIndexOf('\\'));
+                        hardwareId = hardwareId.Substring(0, hardwareId.LastIndexOf('&'));
 
-                        using (RegistryKey asdf = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64))
+                        using (RegistryKey localMachine64 = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64))
                         {
-                            foreach (string load2 in asdf.OpenSubKey(@"SYSTEM\CurrentControlSet\Enum\" + uno, false).GetSubKeyNames())
+                            foreach (string instance in localMachine64.OpenSubKey(@"SYSTEM\CurrentControlSet\Enum\" + hardwareId, false).GetSubKeyNames())
                             {
-                                rk = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Enum\" + uno).OpenSubKey(load2);
+                                rk = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Enum\" + hardwareId).OpenSubKey(instance);
                                 string resReg = Convert.ToString(rk.GetValue("ParentidPrefix"));
                                 rk.Close();
 
-                                if (uno2.ToLower() == resReg)
+                                if (parentIdPrefix.ToLower() == resReg)
                                 {
-                                    rk = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Enum\" + uno).OpenSubKey(load2);
-                                    string uno_load2 = Convert.ToString(rk.GetValue("LocationInformation"));
-                                    resArduinoId = uno_load2.Substring(uno_load2.LastIndexOf('.') + 1);
+                                    rk = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Enum\" + hardwareId).OpenSubKey(instance);
+                                    string locationInfo = Convert.ToString(rk.GetValue("LocationInformation"));
+                                    resArduinoId = locationInfo.Substring(locationInfo.LastIndexOf('.') + 1);
                                     rk.Close();
                                     break;
                                 }
                             }
                         }
 
-                        using (RegistryKey asdf = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64))
+                        using (RegistryKey localMachine64 = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64))
                         {
-                            foreach (string seat in asdf.OpenSubKey(@"SOFTWARE\IBIK\MultiSeat", false).GetSubKeyNames())
+                            foreach (string seat in localMachine64.OpenSubKey(@"SOFTWARE\IBIK\MultiSeat", false).GetSubKeyNames())
                             {
                                 rk = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\IBIK\MultiSeat").OpenSubKey(seat);
                                 strFirst = Convert.ToString(rk.GetValue("ComPorHub"));
@@ -231,21 +230,21 @@ namespace IXLARIA
                         // For an ID shaped like "USB\P&Q&R\S" this opens Enum\USB\P&Q and its
                         // subkey S. The hardware part loses its last "&" segment, and the instance
                         // part is what follows the second "\".
-                        string rasperry = deviceid.ToString().Substring(deviceid.ToString().IndexOf('\\') + 1);
-                        rasperry = rasperry.Substring(0, rasperry.LastIndexOf('\\'));
-                        rasperry = rasperry.Substring(0, rasperry.LastIndexOf('&'));
+                        string hardwareId = deviceid.ToString().Substring(deviceid.ToString().IndexOf('\\') + 1);
+                        hardwareId = hardwareId.Substring(0, hardwareId.LastIndexOf('\\'));
+                        hardwareId = hardwareId.Substring(0, hardwareId.LastIndexOf('&'));
 
-                        string rasperry2 = deviceid.ToString().Substring(deviceid.ToString().IndexOf('\\') + 1);
-                        rasperry2 = rasperry2.Substring(rasperry2.IndexOf('\\') + 1);
+                        string instanceId = deviceid.ToString().Substring(deviceid.ToString().IndexOf('\\') + 1);
+                        instanceId = instanceId.Substring(instanceId.IndexOf('\\') + 1);
 
-                        rk = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Enum\USB\" + rasperry).OpenSubKey(rasperry2);
+                        rk = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Enum\USB\" + hardwareId).OpenSubKey(instanceId);
                         string locationInfo = Convert.ToString(rk.GetValue("LocationInformation"));
                         resArduinoId = locationInfo.Substring(locationInfo.LastIndexOf('.') + 1);
                         rk.Close();
 
-                        using (RegistryKey asdf = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64))
+                        using (RegistryKey localMachine64 = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64))
                         {
-                            foreach (string seat in asdf.OpenSubKey(@"SOFTWARE\IBIK\MultiSeat", false).GetSubKeyNames())
+                            foreach (string seat in localMachine64.OpenSubKey(@"SOFTWARE\IBIK\MultiSeat", false).GetSubKeyNames())
                             {
                                 rk = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\IBIK\MultiSeat").OpenSubKey(seat);
                                 strFirst = Convert.ToString(rk.GetValue("ComPorHub"));
@@ -285,9 +284,9 @@ namespace IXLARIA
                         string device_num2 = device_num.Substring(device_num.LastIndexOf('.') + 1);
                         rk.Close();
 
-                        using (RegistryKey asdf = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64))
+                        using (RegistryKey localMachine64 = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64))
                         {
-                            foreach (string seat in asdf.OpenSubKey(@"SOFTWARE\IBIK\MultiSeat", false).GetSubKeyNames())
+                            foreach (string seat in localMachine64.OpenSubKey(@"SOFTWARE\IBIK\MultiSeat", false).GetSubKeyNames())
                             {
                                 rk = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\IBIK\MultiSeat").OpenSubKey(seat);
                                 strFirst = Convert.ToString(rk.GetValue("ComPorHub"));
@@ -408,10 +407,10 @@ namespace IXLARIA
                 {
                     try
                     {
-                        RegistryKey roofKey = Registry.LocalMachine.OpenSubKey("SOFTWARE\\IBIK\\MultiSeat");
-                        if (roofKey != null)
+                        RegistryKey multiSeatKey = Registry.LocalMachine.OpenSubKey("SOFTWARE\\IBIK\\MultiSeat");
+                        if (multiSeatKey != null)
                         {
-                            rk = roofKey.OpenSubKey(i.ToString());
+                            rk = multiSeatKey.OpenSubKey(i.ToString());
                             if (rk != null)
                             {
                                 sArr[i] = Convert.ToString(rk.GetValue("DefaultUserName"));
@@ -427,10 +426,10 @@ namespace IXLARIA
                 {
                     try
                     {
-                        RegistryKey roofKey = Registry.LocalMachine.OpenSubKey("SOFTWARE\\IBIK\\MultiSeat");
-                        if (roofKey != null)
+                        RegistryKey multiSeatKey = Registry.LocalMachine.OpenSubKey("SOFTWARE\\IBIK\\MultiSeat");
+                        if (multiSeatKey != null)
                         {
-                            rk = roofKey.OpenSubKey("0" + i.ToString());
+                            rk = multiSeatKey.OpenSubKey("0" + i.ToString());
                             if (rk != null)
                             {
                                 sArr[i] = Convert.ToString(rk.GetValue("DefaultUserName"));
@@ -538,7 +537,7 @@ namespace IXLARIA
                                         if (strFirst == strnum || strHub == strnum)
                                         {
                                             string strPort = name.ToString().Substring(name.ToString().LastIndexOf('(') + 1);
-                                            comport = strPort.ToString().Substring(0, strPort.ToString().LastIndexOf(')'));
+                                            comport = strPort.Substring(0, strPort.LastIndexOf(')'));
                                             rk = Registry.CurrentUser.OpenSubKey(@"Software", true).OpenSubKey(@"CloudSchool", true);
                                             rk.SetValue("Port", comport);
                                             rk.Close();
@@ -579,7 +578,7 @@ namespace IXLARIA
                                         if (strFirst == strnum || strHub == strnum)
                                         {
                                             string strPort = name.ToString().Substring(name.ToString().LastIndexOf('(') + 1);
-                                            comport = strPort.ToString().Substring(0, strPort.ToString().LastIndexOf(')'));
+                                            comport = strPort.Substring(0, strPort.LastIndexOf(')'));
                                             rk = Registry.CurrentUser.OpenSubKey(@"Software", true).OpenSubKey(@"CloudSchool", true);
                                             rk.SetValue("Port", comport);
                                             rk.Close();
@@ -607,24 +606,24 @@ namespace IXLARIA
                                 try
                                 {
                                     string resArduinoId = "";
-                                    string uno = deviceid.ToString().Substring(0, deviceid.ToString().LastIndexOf('&'));
-                                    string uno2 = uno.Substring(uno.LastIndexOf('\\') + 1);
-                                    uno = uno.Substring(0, uno.LastIndexOf('\\'));
-                                    uno = uno.Substring(0, uno.LastIndexOf('&'));
+                                    string hardwareId = deviceid.ToString().Substring(0, deviceid.ToString().LastIndexOf('&'));
+                                    string parentIdPrefix = hardwareId.Substring(hardwareId.LastIndexOf('\\') + 1);
+                                    hardwareId = hardwareId.Substring(0, hardwareId.LastIndexOf('\\'));
+                                    hardwareId = hardwareId.Substring(0, hardwareId.LastIndexOf('&'));
 
-                                    using (RegistryKey asdf = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64))
+                                    using (RegistryKey localMachine64 = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64))
                                     {
-                                        foreach (string load2 in asdf.OpenSubKey(@"SYSTEM\CurrentControlSet\Enum\" + uno, false).GetSubKeyNames())
+                                        foreach (string instance in localMachine64.OpenSubKey(@"SYSTEM\CurrentControlSet\Enum\" + hardwareId, false).GetSubKeyNames())
                                         {
-                                            rk = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Enum\" + uno).OpenSubKey(load2);
+                                            rk = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Enum\" + hardwareId).OpenSubKey(instance);
                                             string resReg = Convert.ToString(rk.GetValue("ParentidPrefix"));
                                             rk.Close();
 
-                                            if (uno2.ToLower() == resReg)
+                                            if (parentIdPrefix.ToLower() == resReg)
                                             {
-                                                rk = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Enum\" + uno).OpenSubKey(load2);
-                                                string uno_load2 = Convert.ToString(rk.GetValue("LocationInformation"));
-                                                resArduinoId = uno_load2.Substring(uno_load2.LastIndexOf('.') + 1);
+                                                rk = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Enum\" + hardwareId).OpenSubKey(instance);
+                                                string locationInfo = Convert.ToString(rk.GetValue("LocationInformation"));
+                                                resArduinoId = locationInfo.Substring(locationInfo.LastIndexOf('.') + 1);
                                                 rk.Close();
                                                 break;
                                             }
@@ -633,7 +632,7 @@ namespace IXLARIA
                                     if (strFirst == resArduinoId || strHub == resArduinoId)
                                     {
                                         string strPort = name.ToString().Substring(name.ToString().LastIndexOf('(') + 1);
-                                        comport = strPort.ToString().Substring(0, strPort.ToString().LastIndexOf(')'));
+                                        comport = strPort.Substring(0, strPort.LastIndexOf(')'));
                                         rk = Registry.CurrentUser.OpenSubKey(@"Software", true).OpenSubKey(@"CloudSchool", true);
                                         rk.SetValue("Port", comport);
                                         rk.Close();
@@ -660,14 +659,14 @@ namespace IXLARIA
                                 try
                                 {
                                     string resArduinoId = "";
-                                    string rasperry = deviceid.ToString().Substring(deviceid.ToString().IndexOf('\\') + 1);
-                                    rasperry = rasperry.Substring(0, rasperry.LastIndexOf('\\'));
-                                    rasperry = rasperry.Substring(0, rasperry.LastIndexOf('&'));
+                                    string hardwareId = deviceid.ToString().Substring(deviceid.ToString().IndexOf('\\') + 1);
+                                    hardwareId = hardwareId.Substring(0, hardwareId.LastIndexOf('\\'));
+                                    hardwareId = hardwareId.Substring(0, hardwareId.LastIndexOf('&'));
 
-                                    string rasperry2 = deviceid.ToString().Substring(deviceid.ToString().IndexOf('\\') + 1);
-                                    rasperry2 = rasperry2.Substring(rasperry2.IndexOf('\\') + 1);
+                                    string instanceId = deviceid.ToString().Substring(deviceid.ToString().IndexOf('\\') + 1);
+                                    instanceId = instanceId.Substring(instanceId.IndexOf('\\') + 1);
 
-                                    rk = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Enum\USB\" + rasperry).OpenSubKey(rasperry2);
+                                    rk = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Enum\USB\" + hardwareId).OpenSubKey(instanceId);
                                     string locationInfo = Convert.ToString(rk.GetValue("LocationInformation"));
                                     resArduinoId = locationInfo.Substring(locationInfo.LastIndexOf('.') + 1);
                                     rk.Close();
@@ -675,7 +674,7 @@ namespace IXLARIA
                                     if (strFirst == resArduinoId || strHub == resArduinoId)
                                     {
                                         string strPort = name.ToString().Substring(name.ToString().LastIndexOf('(') + 1);
-                                        comport = strPort.ToString().Substring(0, strPort.ToString().LastIndexOf(')'));
+                                        comport = strPort.Substring(0, strPort.LastIndexOf(')'));
                                         rk = Registry.CurrentUser.OpenSubKey(@"Software", true).OpenSubKey(@"CloudSchool", true);
                                         rk.SetValue("Port", comport);
                                         rk.Close();
@@ -713,7 +712,7 @@ namespace IXLARIA
                                     if (strFirst == device_num2 || strHub == device_num2)
                                     {
                                         string strPort = name.ToString().Substring(name.ToString().LastIndexOf('(') + 1);
-                                        comport = strPort.ToString().Substring(0, strPort.ToString().LastIndexOf(')'));
+                                        comport = strPort.Substring(0, strPort.LastIndexOf(')'));
                                         rk = Registry.CurrentUser.OpenSubKey(@"Software", true).OpenSubKey(@"CloudSchool", true);
                                         rk.SetValue("Port", comport);
                                         rk.Close();
