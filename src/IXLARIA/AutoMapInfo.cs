@@ -175,7 +175,7 @@ namespace IXLARIA
             reg = Registry.LocalMachine.CreateSubKey(@"SYSTEM\CurrentControlSet\Enum\SWD\OsBase\DirectDisplayDevice_Instance\Device Parameters");
             // VideoID names the adapter key under Control\Video that all clone values below are
             // written to.
-            string str = Convert.ToString(reg.GetValue("VideoID"));
+            string videoId = Convert.ToString(reg.GetValue("VideoID"));
             reg.Close();
             int nDisplay = 0;
             // The explicit 64-bit view reads the real SOFTWARE hive even when this process runs as
@@ -197,14 +197,14 @@ namespace IXLARIA
             for (int i = 0; i <= 10; i++)
             {
                 //클론스크린 기본 초기화작업
-                reg = Registry.LocalMachine.CreateSubKey(@"SYSTEM\CurrentControlSet\Control\Video\" + str + @"\0000");
+                reg = Registry.LocalMachine.CreateSubKey(@"SYSTEM\CurrentControlSet\Control\Video\" + videoId + @"\0000");
                 string tp = reg.GetValue(i.ToString("D4") + "_mtxk_terminal", "off").ToString();
                 reg.Close();
                 // DeleteValue throws on a missing name, so only values that exist, that is values
                 // other than the "off" default, are deleted.
                 if (tp != "off")
                 {
-                    reg = Registry.LocalMachine.CreateSubKey(@"SYSTEM\CurrentControlSet\Control\Video\" + str + @"\0000");
+                    reg = Registry.LocalMachine.CreateSubKey(@"SYSTEM\CurrentControlSet\Control\Video\" + videoId + @"\0000");
                     reg.DeleteValue(i.ToString("D4") + "_mtxk_terminal");
                     reg.Close();
                 }
@@ -224,7 +224,7 @@ namespace IXLARIA
                  * 전체 모니터 클론 값 설정
                  * 나머지 클론 값 : 비활성(-1)
                  */
-                reg = Registry.LocalMachine.CreateSubKey(@"SYSTEM\CurrentControlSet\Control\Video\" + str + @"\0000");
+                reg = Registry.LocalMachine.CreateSubKey(@"SYSTEM\CurrentControlSet\Control\Video\" + videoId + @"\0000");
                 reg.SetValue(i.ToString("D4") + "_mtxk_terminal", j, RegistryValueKind.DWord);
                 reg.Close();
                 j++;
@@ -237,12 +237,12 @@ namespace IXLARIA
                 int minusValue = 16 - i;
                 if (minusValue > 9)
                 {
-                    reg = Registry.LocalMachine.CreateSubKey(@"SYSTEM\CurrentControlSet\Control\Video\" + str + @"\0000");
+                    reg = Registry.LocalMachine.CreateSubKey(@"SYSTEM\CurrentControlSet\Control\Video\" + videoId + @"\0000");
                     reg.SetValue("00" + minusValue.ToString() + "_mtxk_terminal", -1, RegistryValueKind.DWord);
                 }
                 else
                 {
-                    reg = Registry.LocalMachine.CreateSubKey(@"SYSTEM\CurrentControlSet\Control\Video\" + str + @"\0000");
+                    reg = Registry.LocalMachine.CreateSubKey(@"SYSTEM\CurrentControlSet\Control\Video\" + videoId + @"\0000");
                     reg.SetValue("000" + minusValue.ToString() + "_mtxk_terminal", -1, RegistryValueKind.DWord);
                 }
                 reg.Close();
@@ -255,7 +255,7 @@ namespace IXLARIA
             //4. 단말기 디스플레이 값 레지스트리 읽어옴
             RegistryKey reg1 = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Enum\SWD\OsBase\DirectDisplayDevice_Instance\Device Parameters");
             //단말기 디스플레이 가져옴
-            str = Convert.ToString(reg1.GetValue("VideoID"));
+            videoId = Convert.ToString(reg1.GetValue("VideoID"));
             reg1.Close();
 
             // From here nDisplay is reused as a 0-based index of the terminal being mapped.
@@ -282,21 +282,21 @@ namespace IXLARIA
                     object devicePath = obj.GetPropertyValue("DeviceID");
                     // This keeps the instance part after the last backslash. For example,
                     // "USB\VID_3080&PID_2002\ABC" gives "ABC".
-                    string deviceIDParser = devicePath.ToString().Substring(devicePath.ToString().LastIndexOf('\\') + 1);
+                    string instanceId = devicePath.ToString().Substring(devicePath.ToString().LastIndexOf('\\') + 1);
 
                     // CreateSubKey makes the key if it is absent. Convert.ToString then turns a
                     // missing LocationInformation into "".
-                    RegistryKey usbDongle = Registry.LocalMachine.CreateSubKey(@"SYSTEM\CurrentControlSet\Enum\USB\VID_3080&PID_2002").CreateSubKey(deviceIDParser);
+                    RegistryKey usbDongle = Registry.LocalMachine.CreateSubKey(@"SYSTEM\CurrentControlSet\Enum\USB\VID_3080&PID_2002").CreateSubKey(instanceId);
                     string usbPort = Convert.ToString(usbDongle.GetValue("LocationInformation"));
                     usbDongle.Close();
 
                     RegistryKey adapter = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\OSBASE\iDisplay").CreateSubKey("DeviceMap");
-                    Convert.ToString(adapter.GetValue("USBVID_3080PID_2002" + deviceIDParser));
+                    Convert.ToString(adapter.GetValue("USBVID_3080PID_2002" + instanceId));
                     adapter.Close();
                     /*
                      * USB Hub Search 맵핑 프로세스 실행 -> 실행 파일 내 USB 파라미터는 "" 항목으로 묶어 입력해야 함
                      */
-                    string args = "\"USB\\VID_3080&PID_2002\\" + deviceIDParser + "\"  \".*" + getPid + ".*\"";
+                    string args = "\"USB\\VID_3080&PID_2002\\" + instanceId + "\"  \".*" + getPid + ".*\"";
                     // The pattern ".*" + getPid + ".*" matches any hub path that contains the PID
                     // found earlier.
                     Process USBHubProcess = new Process
@@ -322,9 +322,8 @@ namespace IXLARIA
                     // Only the last path segment is kept, which is the hub instance ID used under
                     // Enum\USB.
                     stationBridge = stationBridge.Substring(stationBridge.LastIndexOf('\\') + 1);
-                    string bridgeCode = stationBridge;
 
-                    RegistryKey stationBridgeReg = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Enum\USB\VID_" + getVid + "&PID_" + getPid + "\\" + bridgeCode);
+                    RegistryKey stationBridgeReg = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Enum\USB\VID_" + getVid + "&PID_" + getPid + "\\" + stationBridge);
                     string driverCode = Convert.ToString(stationBridgeReg.GetValue("Driver"));
                     // The Driver value is split at its last backslash. For example, "{guid}\0005"
                     // gives the path "{guid}" and the folder "0005", and the key is rebuilt under
@@ -341,11 +340,11 @@ namespace IXLARIA
                     // Math.Pow returns a double, so the cast is needed. Each terminal gets a
                     // single bit, shifted one place above its index.
                     int nodebit = (int)Math.Pow(2, nDisplay + 1);
-                    string bit = display.ToString("D2");
+                    string seat = display.ToString("D2");
 
                     /*4. 전체 모니터 Clone 설정*/
                     RegistryKey reg3 = Registry.LocalMachine.CreateSubKey(@"SYSTEM\CurrentControlSet\Control\Video\"
-                                + str + @"\0000");
+                                + videoId + @"\0000");
                     reg3.SetValue(strKeyName1, nDisplay, RegistryValueKind.DWord);
                     reg3.SetValue(strKeyName2, 1, RegistryValueKind.DWord);
 
@@ -357,8 +356,8 @@ namespace IXLARIA
                     reg4.Close();
 
                     // 6. 단말기 맵핑 정보 적용 USB PORT / DRIVER PORT
-                    RegistryKey reg5 = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\IBIK\MultiSeat\" + bit);
-                    reg5.SetValue("MotherHub", bridgeCode);
+                    RegistryKey reg5 = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\IBIK\MultiSeat\" + seat);
+                    reg5.SetValue("MotherHub", stationBridge);
                     reg5.SetValue("ComPorHub", usbPort);
                     reg5.Close();
                     // Moves to the next slot and seat for the next terminal.
@@ -370,9 +369,9 @@ namespace IXLARIA
                 {
                     // Eleven seats always get names, whatever the terminal count. Seat "01" gets
                     // "901" and seat "11" gets "911".
-                    string bit = i.ToString("D2");
-                    string pcId = 9.ToString() + bit;
-                    string commandtg = "/c reg add \"HKEY_LOCAL_MACHINE\\SOFTWARE\\IBIK\\MultiSeat\\" + bit + "\" /v DefaultUserName /t REG_SZ /d " + pcId + " /f /reg:64";
+                    string seat = i.ToString("D2");
+                    string pcId = "9" + seat;
+                    string commandtg = "/c reg add \"HKEY_LOCAL_MACHINE\\SOFTWARE\\IBIK\\MultiSeat\\" + seat + "\" /v DefaultUserName /t REG_SZ /d " + pcId + " /f /reg:64";
                     await RunCommandAsync(commandtg);
                 }
 
@@ -416,7 +415,7 @@ namespace IXLARIA
             LBL_AUTOMAP_TITLE.Text = "모든설정이 완료되었습니다.\n시스템을 재부팅합니다.";
 
             // -r restarts, -f closes running apps without prompting, and -t 3 waits three seconds.
-            System.Diagnostics.Process.Start(new ProcessStartInfo
+            Process.Start(new ProcessStartInfo
             {
                 FileName = "shutdown.exe",
                 Arguments = "-r -f -t 3",
