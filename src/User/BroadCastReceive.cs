@@ -14,7 +14,7 @@ namespace User
         public static bool closeys = false;
         private string MBOXCAPTION = "클라우드스쿨플랫폼";
         public static string TXT_PW = "";
-        string k = "";
+        string clfsType = "";
         public BroadCastReceive()
         {
             InitializeComponent();
@@ -22,7 +22,7 @@ namespace User
         async void BroadCastReceive_Load(object sender, EventArgs e)
         {
             RegistryKey regkey = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\clfplatform");
-            k = Convert.ToString(regkey.GetValue("clfsType"));
+            clfsType = Convert.ToString(regkey.GetValue("clfsType"));
             regkey.Close();
             LV_BD.View = View.Details;
             ColumnHeader ch = new ColumnHeader();
@@ -34,13 +34,13 @@ namespace User
             LV_BD.Items.Clear();
             try
             {
-                if (k == "1")
+                if (clfsType == "1")
                 {
                     foreach (Tuple<string, DateTime> message in ClientMainForm.receivedMessages)
                     {
-                        string messageString = message.Item1.ToString().Substring(message.Item1.ToString().IndexOf('@') + 1);
-                        TXT_PW = messageString.ToString().Substring(0, messageString.ToString().IndexOf('@'));
-                        string messageString2 = messageString.ToString().Substring(messageString.ToString().IndexOf('@') + 1);
+                        string messageString = message.Item1.Substring(message.Item1.IndexOf('@') + 1);
+                        TXT_PW = messageString.Substring(0, messageString.IndexOf('@'));
+                        string messageString2 = messageString.Substring(messageString.IndexOf('@') + 1);
 
                         string remoteIP1 = messageString2.Substring(messageString2.IndexOf('@') + 1);
                         string prefix1 = messageString2.Substring(0, messageString2.IndexOf('@'));
@@ -99,9 +99,9 @@ namespace User
                 {
                     foreach (Tuple<string, DateTime> message in ClientMainForm.receivedMessages)
                     {
-                        string messageString = message.Item1.ToString().Substring(message.Item1.ToString().IndexOf('@') + 1);
-                        TXT_PW = messageString.ToString().Substring(0, messageString.ToString().IndexOf('@'));
-                        string messageString2 = messageString.ToString().Substring(messageString.ToString().IndexOf('@') + 1);
+                        string messageString = message.Item1.Substring(message.Item1.IndexOf('@') + 1);
+                        TXT_PW = messageString.Substring(0, messageString.IndexOf('@'));
+                        string messageString2 = messageString.Substring(messageString.IndexOf('@') + 1);
 
                         string remoteIP1 = messageString2.Substring(messageString2.IndexOf('@') + 1);
                         string prefix1 = messageString2.Substring(0, messageString2.IndexOf('@'));
@@ -195,15 +195,15 @@ namespace User
         private async void Timer1_Tick(object sender, EventArgs e)
         {
             LV_BD.Items.Clear();
-            if (k == "1")
+            if (clfsType == "1")
             {
                 try
                 {
                     foreach (Tuple<string, DateTime> message in ClientMainForm.receivedMessages)
                     {
-                        string messageString = message.Item1.ToString().Substring(message.Item1.ToString().IndexOf('@') + 1);
-                        TXT_PW = messageString.ToString().Substring(0, messageString.ToString().IndexOf('@'));
-                        string messageString2 = messageString.ToString().Substring(messageString.ToString().IndexOf('@') + 1);
+                        string messageString = message.Item1.Substring(message.Item1.IndexOf('@') + 1);
+                        TXT_PW = messageString.Substring(0, messageString.IndexOf('@'));
+                        string messageString2 = messageString.Substring(messageString.IndexOf('@') + 1);
 
                         string remoteIP = messageString2.Substring(messageString2.IndexOf('@') + 1);
                         string prefix = messageString2.Substring(0, messageString2.IndexOf('@'));
@@ -267,9 +267,9 @@ namespace User
                 {
                     foreach (Tuple<string, DateTime> message in ClientMainForm.receivedMessages)
                     {
-                        string messageString = message.Item1.ToString().Substring(message.Item1.ToString().IndexOf('@') + 1);
-                        TXT_PW = messageString.ToString().Substring(0, messageString.ToString().IndexOf('@'));
-                        string messageString2 = messageString.ToString().Substring(messageString.ToString().IndexOf('@') + 1);
+                        string messageString = message.Item1.Substring(message.Item1.IndexOf('@') + 1);
+                        TXT_PW = messageString.Substring(0, messageString.IndexOf('@'));
+                        string messageString2 = messageString.Substring(messageString.IndexOf('@') + 1);
 
                         string remoteIP = messageString2.Substring(messageString2.IndexOf('@') + 1);
                         string prefix = messageString2.Substring(0, messageString2.IndexOf('@'));
@@ -332,17 +332,17 @@ namespace User
                 return;
             }
             string serverIP = (string)LV_BD.SelectedItems[0].Tag;
-            string tlabelovList = LV_BD.SelectedItems[0].Text;
+            string roomName = LV_BD.SelectedItems[0].Text;
             // The listing sets TXT_PW to each room's password in turn, also while the password box
             // is open; each item keeps its own, and the chosen room's is kept here.
             TXT_PW = LV_BD.SelectedItems[0].Name;
             string roomPassword = TXT_PW;
-            if (k == "1")
+            if (clfsType == "1")
             {
                 if (TXT_PW != "")
                 {
                     string value = "비밀번호를 입력해주세요.";
-                    if (User.BroadCastReceive.InputBox("클라우드스쿨플랫폼", "비밀번호 입력", ref value) == DialogResult.OK)
+                    if (InputBox("클라우드스쿨플랫폼", "비밀번호 입력", ref value) == DialogResult.OK)
                     {
                         if (value == roomPassword)
                         {
@@ -352,7 +352,7 @@ namespace User
                             if (allLinesde.Length != 0)
                             {
                                 allLinesde[0] = serverIP;
-                                CmdLogin.CLASSIMSINAME = tlabelovList;
+                                CmdLogin.CLASSIMSINAME = roomName;
                             }
                             ClientMainForm.CHECKTM = DateTime.Now.Ticks;
                             File.WriteAllLines(openFilede, allLinesde);
@@ -368,15 +368,13 @@ namespace User
                 }
                 else
                 {
-                    serverIP = (string)LV_BD.SelectedItems[0].Tag;
-                    tlabelovList = LV_BD.SelectedItems[0].Text;
                     string openFilede = Application.StartupPath + @"\serveraddr.bin";
                     string[] allLinesde = File.ReadAllLines(openFilede);
 
                     if (allLinesde.Length != 0)
                     {
                         allLinesde[0] = serverIP;
-                        CmdLogin.CLASSIMSINAME = tlabelovList;
+                        CmdLogin.CLASSIMSINAME = roomName;
                     }
                     ClientMainForm.CHECKTM = DateTime.Now.Ticks;
                     File.WriteAllLines(openFilede, allLinesde);
@@ -390,7 +388,7 @@ namespace User
                 if (TXT_PW != "")
                 {
                     string value = "비밀번호를 입력해주세요.";
-                    if (User.BroadCastReceive.InputBox("클라우드스쿨플랫폼", "비밀번호 입력", ref value) == DialogResult.OK)
+                    if (InputBox("클라우드스쿨플랫폼", "비밀번호 입력", ref value) == DialogResult.OK)
                     {
                         if (value == roomPassword)
                         {
@@ -400,7 +398,7 @@ namespace User
                             if (allLinesde.Length != 0)
                             {
                                 allLinesde[0] = serverIP;
-                                CmdLogin.CLASSIMSINAME = tlabelovList;
+                                CmdLogin.CLASSIMSINAME = roomName;
                             }
                             File.WriteAllLines(openFilede, allLinesde);
                             Close();
@@ -413,15 +411,13 @@ namespace User
                 }
                 else
                 {
-                    serverIP = (string)LV_BD.SelectedItems[0].Tag;
-                    tlabelovList = LV_BD.SelectedItems[0].Text;
                     string openFilede = Application.StartupPath + @"\serveraddr.bin";
                     string[] allLinesde = File.ReadAllLines(openFilede);
 
                     if (allLinesde.Length != 0)
                     {
                         allLinesde[0] = serverIP;
-                        CmdLogin.CLASSIMSINAME = tlabelovList;
+                        CmdLogin.CLASSIMSINAME = roomName;
                     }
                     File.WriteAllLines(openFilede, allLinesde);
                     Close();
@@ -487,19 +483,19 @@ namespace User
                 return;
             }
             serverIP = (string)LV_BD.SelectedItems[0].Tag;
-            string tlabelovList = LV_BD.SelectedItems[0].Text;
+            string roomName = LV_BD.SelectedItems[0].Text;
             string openFilede = Application.StartupPath + @"\serveraddr.bin";
             string[] allLinesde = File.ReadAllLines(openFilede);
 
             if (allLinesde.Length != 0)
             {
                 allLinesde[0] = serverIP;
-                CmdLogin.CLASSIMSINAME = tlabelovList;
+                CmdLogin.CLASSIMSINAME = roomName;
                 RegistryKey regkeyClient = Registry.CurrentUser.CreateSubKey("Software\\clfplatform");
                 regkeyClient.SetValue("classname_boardform_click", CmdLogin.CLASSIMSINAME);
                 regkeyClient.Close();
             }
-            if (k == "1")
+            if (clfsType == "1")
             {
                 File.WriteAllLines(openFilede, allLinesde);
                 ClientMainForm.openfrmys = false;
